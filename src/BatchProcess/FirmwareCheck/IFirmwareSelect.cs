@@ -1,0 +1,10 @@
+namespace MaintenanceSoft.BatchProcess.FirmwareCheck
+{
+	public interface IFirmwareSelect
+	{
+		/// <summary>
+		/// Notified when the chosen firmware file changes.
+		/// </summary>
+		void FirmwareFileSelectionChanged();
+	}
+}
