@@ -223,7 +223,7 @@ namespace MaintenanceSoft
                 }
             }
 
-            comboTimeAdjustMinute.IsEditable = false;
+            comboTimeAdjustMinute.IsEnabled = false;
 
             foreach (System.Windows.Controls.ComboBoxItem cbi in comboTimeAdjustMinute.Items) {
                 str = (string)cbi.Content;

@@ -9,13 +9,10 @@ using System.Reflection;
 using System.Windows.Forms;
 
 using MaintenanceSoft.N8000;
-using MaintenanceSoft.DelayCompensation;
 using MaintenanceSoft.ConditionCheck;
 using MaintenanceSoft.BatchProcess;
-using MaintenanceSoft.Common;
 using MaintenanceSoft.SystemInfo;
-using MaintenanceSoft.TweetWorker;
-using MaintenanceSoft.Settings;
+using MaintenanceSoft.NetworkCom;
 
 namespace MaintenanceSoft
 {
@@ -24,7 +21,7 @@ namespace MaintenanceSoft
     /// </summary>
     public partial class Window1 : Window
     {
-        private Settings.Settings settings;
+        private Settings settings;
 
         private LanguageConfig lngConfig;
 
@@ -56,7 +53,7 @@ namespace MaintenanceSoft
             // defaults are used and written on close.
             if (settings == null)
             {
-                settings = new Settings.Settings();
+                settings = new Settings();
             }
 
             // システムファイル選択ダイアログを表示します。
@@ -165,7 +162,7 @@ namespace MaintenanceSoft
             bool tmpIsTCPConnected = false;
             foreach (N8000Equipment tmpEquipment in this.Equipments)
             {
-                if (tmpEquipment.StateTCP != NetWork.SocketTCP.ConnectionState.DisConnected)
+                if (tmpEquipment.StateTCP != TCPControl.TCPCtrlState.Idle)
                 {
                     // Only units whose TCP state is not DisConnected are asked to log out, so
                     // closing with nothing connected skips both the requests and the wait.
@@ -425,7 +422,7 @@ namespace MaintenanceSoft
             bool tmpIsTCPConnected = false;
             foreach (N8000Equipment tmpEquipment in this.Equipments)
             {
-                if (tmpEquipment.StateTCP != NetWork.SocketTCP.ConnectionState.DisConnected)
+                if (tmpEquipment.StateTCP != TCPControl.TCPCtrlState.Idle)
                 {
                     tmpIsTCPConnected = true;
                     break;

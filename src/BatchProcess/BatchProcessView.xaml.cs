@@ -13,6 +13,7 @@ using MaintenanceSoft.BatchProcess.FirmwareCheck;
 using MaintenanceSoft.BatchProcess.FileDownload;
 
 using MaintenanceSoft.N8000;
+using MaintenanceSoft.NetworkCom;
 
 namespace MaintenanceSoft.BatchProcess
 {
@@ -561,7 +562,7 @@ namespace MaintenanceSoft.BatchProcess
             // in the list would throw here.
             foreach (N8000Equipment item in itsBatchProcessRequired)
             {
-                if (item.GetCheck() == true && item.StateTCP != TCPState.IDLE)
+                if (item.GetCheck() == true && item.StateTCP != TCPControl.TCPCtrlState.Idle)
                 {
                     isLoggedIn = true;
                     break;

@@ -6,8 +6,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using MaintenanceSoft.N8000;
-using MaintenanceSoft.N8000.N8000Protocol;
-using MaintenanceSoft.NetworkCom.TCPControl;
+using static MaintenanceSoft.N8000.N8000Protocol;
+using static MaintenanceSoft.NetworkCom.TCPControl;
 
 namespace MaintenanceSoft.ConditionCheck
 {
@@ -282,7 +282,7 @@ namespace MaintenanceSoft.ConditionCheck
                 return;
             }
             OnPropertyChanged("NonWatchEquipments");
-            OnPropertyChanged("DisconnectedEquipoments");
+            OnPropertyChanged("DisconnectedEquipments");
             OnPropertyChanged("ConnectedEquipments");
         }
 
@@ -567,7 +567,7 @@ namespace MaintenanceSoft.ConditionCheck
                 btnDisconnect.IsEnabled = false;
             }
             OnPropertyChanged("NonWatchEquipments");
-            OnPropertyChanged("DisconnectedEquipoments");
+            OnPropertyChanged("DisconnectedEquipments");
             OnPropertyChanged("ConnectedEquipments");
         }
 
