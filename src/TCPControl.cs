@@ -114,19 +114,20 @@ namespace MaintenanceSoft
                             // gives a 200-byte array.
                             for (int i = 0; i < recNum; i++) { recData[i] = state.buffer[i]; }
 
-                            // The next read is posted before the data is passed on, and the
-                            // handler gets the copy. The length 1460 must not exceed
-                            // state.buffer's size, or BeginReceive throws.
+                            // The data is passed on before the next read is posted, so the
+                            // handler gets the reads in order and never two at once. The length
+                            // 1460 must not exceed state.buffer's size, or BeginReceive throws.
+                            if (itsTcpControlRequired != null) { itsTcpControlRequired.TcpReceive(recData); }
+
                             client.BeginReceive(state.buffer, 0, 1460, 0,
                                 new AsyncCallback(ReceiveCallback), state);
-                        
-                            if (itsTcpControlRequired != null) { itsTcpControlRequired.TcpReceive(recData); }
                         }
                         else
                         {
-                            // Peer closed: release the socket, return to Idle and notify once.
-                            m_socket.Close();
+                            // Peer closed: return to Idle, so that a late send callback is
+                            // dropped, release the socket and notify once.
                             State = TCPCtrlState.Idle;
+                            m_socket.Close();
                             if (itsTcpControlRequired != null) { itsTcpControlRequired.TcpDisconnected(); }
                         }
                     }
@@ -186,7 +187,9 @@ namespace MaintenanceSoft
                 }
                 catch (Exception e)
                 {
-                    CatchException(e);
+                    // A send that ends after its connection was closed is dropped, like a late
+                    // receive, so that it does not close the connection made since.
+                    if (ar.AsyncState == m_socket && State == TCPCtrlState.Connected) { CatchException(e); }
                 }
             }
             /// <summary>
@@ -256,8 +259,8 @@ namespace MaintenanceSoft
                 }
             }
             /// <summary>
-            /// Does nothing when Idle. Otherwise TcpDisconnected is raised here even if the socket
-            /// was never connected.
+            /// Does nothing when Idle. Otherwise the state returns to Idle and TcpDisconnected is
+            /// raised here even if the socket was never connected.
             /// </summary>
             public void Disconnect()
             {
@@ -265,6 +268,9 @@ namespace MaintenanceSoft
                 {
                     try
                     {
+                        // Idle again, so that a later Connect runs and the pending receive is
+                        // dropped.
+                        State = TCPCtrlState.Idle;
                         if (m_socket.Connected)
                         { m_socket.Disconnect(true); }
                         else { m_socket.Close(); }
