@@ -19,10 +19,10 @@ using MaintenanceSoft.SystemInfo;
 namespace MaintenanceSoft.N8000
 {
     /// <summary>
-    /// One unit of the exchange. Remote-control requests go in order over a TCPControl to port
-    /// 5001 through N8000Protocol, and batch jobs go in order over a CgiControl to the unit's web
-    /// CGI; each runs on a thread of its own, never on the caller's. Results come back through
-    /// the provided interfaces with this object as sender.
+    /// One unit of the exchange. Remote-control requests go in order through N8000Protocol over
+    /// a TCPControl (port 5001, its default), and batch jobs go in order over a CgiControl to the
+    /// unit's web CGI; each runs on a thread of its own, never on the caller's. Results come back
+    /// through the provided interfaces with this object as sender.
     /// </summary>
     public class N8000Equipment : IEquipmentInfoRequired, IBatchProcessRequired, ICgiConnectionFailedRequired,
         INetworkStatusRequired, IConditionCheckRequired, IMultilingual, INotifyPropertyChanged,
@@ -98,7 +98,6 @@ namespace MaintenanceSoft.N8000
 
         #region Fields
 
-        private const int remoteControlPort = 5001;
         private const string versionCgi = "cgi-bin/version.cgi";
         private const string clockCgi = "cgi-bin/clock.cgi";
         private const string operationLogCgi = "cgi-bin/oplog.cgi";
@@ -169,7 +168,6 @@ namespace MaintenanceSoft.N8000
             protocol.SetRequiredInterface(this);
             tcpControl = new TCPControl();
             tcpControl.SetRequiredInterface(this);
-            tcpControl.SetPort(remoteControlPort);
             cgiControl = new CgiControl();
             cgiControl.SetRequiredInterface(this);
             pingControl = new PingControl();

@@ -14,7 +14,7 @@ namespace MaintenanceSoft.Tests
         {
             using (UnitFixture.StandIn("127.0.3.1", "N-8000 V1.20.03"))
             {
-                N8000Equipment unit = BatchUnit("127.0.3.1", out Recorder recorder);
+                N8000Equipment unit = UnitFixture.Registered(out Recorder recorder, "127.0.3.1");
                 unit.GetFirmwareVersion();
 
                 recorder.WaitFor("SetResult True");
@@ -28,7 +28,7 @@ namespace MaintenanceSoft.Tests
         {
             using (UnitStandIn.Unit standIn = UnitFixture.StandIn("127.0.3.2", "N-8000 V1.00.00"))
             {
-                N8000Equipment unit = BatchUnit("127.0.3.2", out Recorder recorder);
+                N8000Equipment unit = UnitFixture.Registered(out Recorder recorder, "127.0.3.2");
                 standIn.AddEvent(1003, "1:1", "NONE", "NONE", 0);
                 unit.TimeAdjust();
                 unit.FileDownload(false, true, false);
@@ -45,7 +45,7 @@ namespace MaintenanceSoft.Tests
         {
             using (UnitStandIn.Unit standIn = UnitFixture.StandIn("127.0.3.3", "N-8000 V1.00.00"))
             {
-                N8000Equipment unit = BatchUnit("127.0.3.3", out Recorder recorder);
+                N8000Equipment unit = UnitFixture.Registered(out Recorder recorder, "127.0.3.3");
                 standIn.AddEvent(1003, "1:1", "1:2", "NONE", 0);
                 standIn.AddEvent(4000, "127.0.0.9", "NONE", "NONE", 0);
                 unit.FileDownload(true, true, true);
@@ -65,7 +65,7 @@ namespace MaintenanceSoft.Tests
         {
             using (UnitStandIn.Unit standIn = UnitFixture.StandIn("127.0.3.4", "N-8000 V1.09.00"))
             {
-                N8000Equipment unit = BatchUnit("127.0.3.4", out Recorder recorder);
+                N8000Equipment unit = UnitFixture.Registered(out Recorder recorder, "127.0.3.4");
                 Assert.True(unit.SetFirmwarePath(FirmwareFile("N-8000 V1.10.00")));
                 unit.FirmwareUpload(true);
 
@@ -81,7 +81,7 @@ namespace MaintenanceSoft.Tests
         {
             using (UnitStandIn.Unit standIn = UnitFixture.StandIn("127.0.3.5", "N-8000 V1.10.00"))
             {
-                N8000Equipment unit = BatchUnit("127.0.3.5", out Recorder recorder);
+                N8000Equipment unit = UnitFixture.Registered(out Recorder recorder, "127.0.3.5");
                 unit.SetFirmwarePath(FirmwareFile("N-8000 V1.9.99"));
                 unit.FirmwareUpload(true);
 
@@ -100,7 +100,7 @@ namespace MaintenanceSoft.Tests
         {
             using (UnitStandIn.Unit standIn = UnitFixture.StandIn("127.0.3.6", "N-8000 V1.00.00"))
             {
-                N8000Equipment unit = BatchUnit("127.0.3.6", out Recorder recorder);
+                N8000Equipment unit = UnitFixture.Registered(out Recorder recorder, "127.0.3.6");
                 string path = Path.GetTempFileName();
                 File.WriteAllText(path, "N-8000EX");
                 unit.SetFirmwarePath(path);
@@ -121,28 +121,16 @@ namespace MaintenanceSoft.Tests
         {
             using (UnitFixture.StandIn("127.0.3.7", "N-8000 V1.00.00"))
             {
-                N8000Equipment unit = BatchUnit("127.0.3.7", out Recorder recorder);
+                N8000Equipment unit = UnitFixture.Registered(out Recorder recorder, "127.0.3.7");
                 unit.SetSystemNameAndPassword(UnitFixture.SystemName, "4321");
                 unit.GetFirmwareVersion();
                 recorder.WaitFor("SetResult False");
                 Assert.Equal(string.Empty, unit.FirmwareVersion);
             }
 
-            N8000Equipment absent = BatchUnit("127.0.3.8", out Recorder absentRecorder);
+            N8000Equipment absent = UnitFixture.Registered(out Recorder absentRecorder, "127.0.3.8");
             absent.TimeAdjust();
             absentRecorder.WaitFor("SetResult False");
-        }
-
-        /// <summary>
-        /// A unit registered as BatchProcessView registers it.
-        /// </summary>
-        private static N8000Equipment BatchUnit(string address, out Recorder recorder)
-        {
-            N8000Equipment unit = UnitFixture.Unit(UnitFixture.System(address), 1, UnitFixture.Settings());
-            recorder = new Recorder();
-            unit.SetProvidedInterface((IBatchProcessProvided)recorder);
-            unit.SetProvidedInterface((ICgiConnectionFailedProvided)recorder);
-            return unit;
         }
 
         /// <summary>

@@ -10,7 +10,8 @@ namespace MaintenanceSoft.Tests
         [Fact]
         public void PingOfALoopbackUnitSucceeds()
         {
-            N8000Equipment unit = PingedUnit("127.0.2.1", out Recorder recorder);
+            N8000Equipment unit = UnitFixture.Registered(out Recorder recorder, "127.0.2.1");
+            unit.StartPingCheck();
 
             recorder.WaitFor("BatchProcess.NotifyPingResult");
             Assert.Equal(new[] { "EquipmentInfo.NotifyPingResult", "BatchProcess.NotifyPingResult" }, recorder.Made);
@@ -21,7 +22,8 @@ namespace MaintenanceSoft.Tests
         [Fact]
         public void PingOfAMalformedAddressFails()
         {
-            N8000Equipment unit = PingedUnit("127.0.0.300", out Recorder recorder);
+            N8000Equipment unit = UnitFixture.Registered(out Recorder recorder, "127.0.0.300");
+            unit.StartPingCheck();
 
             recorder.WaitFor("BatchProcess.NotifyPingResult");
             Assert.Equal(new[] { "EquipmentInfo.NotifyPingResult", "BatchProcess.NotifyPingResult" }, recorder.Made);
@@ -34,7 +36,8 @@ namespace MaintenanceSoft.Tests
         {
             using (UnitFixture.StandIn("127.0.2.2", "N-8000 V1.00.00"))
             {
-                N8000Equipment unit = PingedUnit("127.0.2.2", out Recorder recorder);
+                N8000Equipment unit = UnitFixture.Registered(out Recorder recorder, "127.0.2.2");
+                unit.StartPingCheck();
                 unit.GetFirmwareVersion();
                 recorder.WaitFor("NotifyFirmwareVersion");
                 recorder.WaitFor("BatchProcess.NotifyPingResult");
@@ -45,31 +48,17 @@ namespace MaintenanceSoft.Tests
                 Assert.Equal("N-8000 V1.00.00", unit.FirmwareVersion);
 
                 unit.StartPingCheck();
-                RemoteControlTests.WaitUntil(() => unit.PingReply == "Success");
+                UnitFixture.WaitUntil(() => unit.PingReply == "Success");
                 unit.ClearResult(ClearParameter.FirmwareVersion);
                 Assert.Equal(string.Empty, unit.FirmwareVersion);
                 Assert.Equal(N8000Equipment.PingResult.Success, unit.PingCheckResult);
 
                 unit.GetFirmwareVersion();
-                RemoteControlTests.WaitUntil(() => unit.FirmwareVersion != string.Empty);
+                UnitFixture.WaitUntil(() => unit.FirmwareVersion != string.Empty);
                 unit.ClearResult(ClearParameter.All);
                 Assert.Equal(string.Empty, unit.FirmwareVersion);
                 Assert.Equal(string.Empty, unit.PingReply);
             }
-        }
-
-        /// <summary>
-        /// A unit registered as EquipmentInfoPanel and BatchProcessView register it, with a ping
-        /// started.
-        /// </summary>
-        private static N8000Equipment PingedUnit(string address, out Recorder recorder)
-        {
-            N8000Equipment unit = UnitFixture.Unit(UnitFixture.System(address), 1, UnitFixture.Settings());
-            recorder = new Recorder();
-            unit.SetProvidedInterface((IEquipmentInfoProvided)recorder);
-            unit.SetProvidedInterface((IBatchProcessProvided)recorder);
-            unit.StartPingCheck();
-            return unit;
         }
     }
 }

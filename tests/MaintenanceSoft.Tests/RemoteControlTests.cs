@@ -55,17 +55,14 @@ namespace MaintenanceSoft.Tests
         [Fact]
         public void CallinListKeepsOneEntryPerStationWithCallers()
         {
-            SystemFileReader system = UnitFixture.System("127.0.1.2");
-            N8000Equipment unit = UnitFixture.Unit(system, 1, UnitFixture.Settings());
-            Recorder recorder = new Recorder();
-            unit.SetProvidedInterface((IConditionCheckProvided)recorder);
+            N8000Equipment unit = UnitFixture.Registered(out Recorder recorder, "127.0.1.2");
 
             using (UnitStandIn.Unit standIn = UnitFixture.StandIn("127.0.1.2", "N-8000 V1.00.00"))
             {
                 standIn.SetCallins("1:1", "1:2 0");
                 unit.ProcessingRequest(N8000Equipment.ReceptibleRequest.Login);
                 unit.ProcessingRequest(N8000Equipment.ReceptibleRequest.ConditionCheck);
-                WaitUntil(() => unit.RCallinReportBindingSources.Count == 1);
+                UnitFixture.WaitUntil(() => unit.RCallinReportBindingSources.Count == 1);
 
                 standIn.SetCallins("1:2", "P007 0");
                 standIn.SetCallins("1:1", "1:2 0", "P005 20");
@@ -87,12 +84,7 @@ namespace MaintenanceSoft.Tests
         [Fact]
         public void DisplayConditionRequestsAndEndsReportsDuringACheck()
         {
-            SystemFileReader system = UnitFixture.System("127.0.1.9");
-            N8000Equipment unit = UnitFixture.Unit(system, 1, UnitFixture.Settings());
-            Recorder recorder = new Recorder();
-            unit.SetProvidedInterface((IConditionCheckProvided)recorder);
-            unit.SetProvidedInterface((BatchProcess.NetworkCheck.INetworkStatusProvided)recorder);
-            unit.SetProvidedInterface((BatchProcess.IBatchProcessProvided)recorder);
+            N8000Equipment unit = UnitFixture.Registered(out Recorder recorder, "127.0.1.9");
 
             using (UnitFixture.StandIn("127.0.1.9", "N-8000 V1.00.00"))
             {
@@ -116,17 +108,14 @@ namespace MaintenanceSoft.Tests
         [Fact]
         public void WrongSystemNameIsALoginError()
         {
-            SystemFileReader system = UnitFixture.System("127.0.1.3");
-            N8000Equipment unit = UnitFixture.Unit(system, 1, UnitFixture.Settings());
+            N8000Equipment unit = UnitFixture.Registered(out Recorder recorder, "127.0.1.3");
             unit.SetSystemNameAndPassword("Plant B", UnitFixture.Password);
-            Recorder recorder = new Recorder();
-            unit.SetProvidedInterface((IConditionCheckProvided)recorder);
 
             using (UnitFixture.StandIn("127.0.1.3", "N-8000 V1.00.00"))
             {
                 unit.ProcessingRequest(N8000Equipment.ReceptibleRequest.Login);
-                recorder.WaitFor("TCPDisconnected");
-                Assert.Equal(new[] { "NotifyLoginError", "TCPDisconnected" }, recorder.Made);
+                recorder.WaitFor("Network.TCPDisconnected");
+                Assert.Equal(new[] { "NotifyLoginError", "TCPDisconnected", "Network.TCPDisconnected" }, recorder.Made);
                 Assert.Equal(TCPControl.TCPCtrlState.Idle, unit.StateTCP);
             }
         }
@@ -134,11 +123,7 @@ namespace MaintenanceSoft.Tests
         [Fact]
         public void NetworkCheckMarksThePeersThatAnswered()
         {
-            SystemFileReader system = UnitFixture.System("127.0.1.4", "127.0.1.5", "127.0.1.6");
-            N8000Equipment unit = UnitFixture.Unit(system, 1, UnitFixture.Settings());
-            Recorder recorder = new Recorder();
-            unit.SetProvidedInterface((IConditionCheckProvided)recorder);
-            unit.SetProvidedInterface((BatchProcess.NetworkCheck.INetworkStatusProvided)recorder);
+            N8000Equipment unit = UnitFixture.Registered(out Recorder recorder, "127.0.1.4", "127.0.1.5", "127.0.1.6");
 
             using (UnitFixture.StandIn("127.0.1.4", "N-8000 V1.00.00",
                 new KeyValuePair<int, string>(2, "127.0.1.5"), new KeyValuePair<int, string>(3, "127.0.1.6")))
@@ -156,10 +141,7 @@ namespace MaintenanceSoft.Tests
         [Fact]
         public void LogoutDisconnectsAndTheUnitCanLogInAgain()
         {
-            SystemFileReader system = UnitFixture.System("127.0.1.7");
-            N8000Equipment unit = UnitFixture.Unit(system, 1, UnitFixture.Settings());
-            Recorder recorder = new Recorder();
-            unit.SetProvidedInterface((IConditionCheckProvided)recorder);
+            N8000Equipment unit = UnitFixture.Registered(out Recorder recorder, "127.0.1.7");
 
             using (UnitFixture.StandIn("127.0.1.7", "N-8000 V1.00.00"))
             {
@@ -171,7 +153,7 @@ namespace MaintenanceSoft.Tests
 
                 unit.ProcessingRequest(N8000Equipment.ReceptibleRequest.Login);
                 recorder.WaitFor("NotifyLoginResult", 2);
-                Assert.Equal(new[] { "NotifyLoginResult", "TCPDisconnected", "NotifyLoginResult" }, recorder.Made);
+                Assert.Equal(new[] { "NotifyLoginResult", "TCPDisconnected", "Network.TCPDisconnected", "NotifyLoginResult" }, recorder.Made);
                 Assert.Equal(TCPControl.TCPCtrlState.Connected, unit.StateTCP);
             }
         }
@@ -179,11 +161,7 @@ namespace MaintenanceSoft.Tests
         [Fact]
         public void UnitWithoutAnAnswerGivesTCPException()
         {
-            SystemFileReader system = UnitFixture.System("127.0.1.8");
-            N8000Equipment unit = UnitFixture.Unit(system, 1, UnitFixture.Settings());
-            Recorder recorder = new Recorder();
-            unit.SetProvidedInterface((IConditionCheckProvided)recorder);
-            unit.SetProvidedInterface((BatchProcess.NetworkCheck.INetworkStatusProvided)recorder);
+            N8000Equipment unit = UnitFixture.Registered(out Recorder recorder, "127.0.1.8");
 
             unit.ProcessingRequest(N8000Equipment.ReceptibleRequest.Login);
             unit.ProcessingRequest(N8000Equipment.ReceptibleRequest.ConditionCheck);
@@ -191,15 +169,6 @@ namespace MaintenanceSoft.Tests
             recorder.WaitFor("Network.TCPException");
             Assert.Equal(new[] { "TCPException", "Network.TCPException" }, recorder.Made);
             Assert.Equal(TCPControl.TCPCtrlState.Idle, unit.StateTCP);
-        }
-
-        internal static void WaitUntil(Func<bool> condition)
-        {
-            for (int i = 0; i < 150 && !condition(); i++)
-            {
-                System.Threading.Thread.Sleep(100);
-            }
-            Assert.True(condition());
         }
     }
 }

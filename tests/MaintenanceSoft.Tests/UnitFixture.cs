@@ -79,12 +79,40 @@ namespace MaintenanceSoft.Tests
             return unit;
         }
 
+        /// <summary>
+        /// Unit 1 of a system with these addresses, with a recorder registered for every
+        /// interface that the views provide.
+        /// </summary>
+        public static N8000Equipment Registered(out Recorder recorder, params string[] addresses)
+        {
+            N8000Equipment unit = Unit(System(addresses), 1, Settings());
+            recorder = new Recorder();
+            unit.SetProvidedInterface((IConditionCheckProvided)recorder);
+            unit.SetProvidedInterface((INetworkStatusProvided)recorder);
+            unit.SetProvidedInterface((IEquipmentInfoProvided)recorder);
+            unit.SetProvidedInterface((IBatchProcessProvided)recorder);
+            unit.SetProvidedInterface((ICgiConnectionFailedProvided)recorder);
+            return unit;
+        }
+
         public static UnitStandIn.Unit StandIn(string address, string version, params KeyValuePair<int, string>[] peers)
         {
             UnitStandIn.Unit unit = new UnitStandIn.Unit(address, SystemName, Password, version, peers.ToDictionary(peer => peer.Key, peer => peer.Value));
             unit.UpdateMilliseconds = 300;
             unit.Start();
             return unit;
+        }
+
+        /// <summary>
+        /// Waits up to 15 seconds for the condition, and fails if it does not hold.
+        /// </summary>
+        public static void WaitUntil(Func<bool> condition)
+        {
+            for (int i = 0; i < 150 && !condition(); i++)
+            {
+                Thread.Sleep(100);
+            }
+            Assert.True(condition());
         }
     }
 
