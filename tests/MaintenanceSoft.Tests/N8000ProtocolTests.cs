@@ -23,13 +23,13 @@ namespace MaintenanceSoft.Tests
             Assert.Equal(new[] { "login Success", "log 1003 2024-02-29 23:59:58 P7 2:-1 -1:-1", "net 1,2" }, received);
         }
 
-        public void NotifyLoginResult(N8000Protocol.LoginState state) { received.Add("login " + state); }
-        public void NotifyLogReport(N8000Protocol.RLogReport report)
+        void IN8000ProtocolRequired.NotifyLoginResult(N8000Protocol.LoginState state) { received.Add("login " + state); }
+        void IN8000ProtocolRequired.NotifyLogReport(N8000Protocol.RLogReport report)
         {
             received.Add("log " + report.No + " " + report.Date.ToString("yyyy-MM-dd HH:mm:ss") + " P" + report.Line1.Paging
                 + " " + report.Line2.Equipment + ":" + report.Line2.Line + " " + report.Line3.Equipment + ":" + report.Line3.Line);
         }
-        public void NotifyNetReport(ObservableCollection<bool[]> reports)
+        void IN8000ProtocolRequired.NotifyNetReport(ObservableCollection<bool[]> reports)
         {
             List<int> answered = new List<int>();
             for (int i = 0; i < reports[0].Length; i++)
@@ -38,11 +38,11 @@ namespace MaintenanceSoft.Tests
             }
             received.Add("net " + string.Join(",", answered));
         }
-        public void NotifyLinkReport(N8000Protocol.RLinkReport report) { }
-        public void NotifyLineReport(N8000Protocol.RLineReport report) { }
-        public void NotifyContactReport(N8000Protocol.RContactReport report) { }
-        public void NotifyCallinResult(N8000Protocol.CallinState state) { }
-        public void NotifyCallinReport(N8000Protocol.LineNumber stnNumber, ObservableCollection<N8000Protocol.RCallinReport> reports) { }
-        public void N8000ProtocolException(System.Exception e) { received.Add("exception " + e.Message); }
+        void IN8000ProtocolRequired.NotifyLinkReport(N8000Protocol.RLinkReport report) { }
+        void IN8000ProtocolRequired.NotifyLineReport(N8000Protocol.RLineReport report) { }
+        void IN8000ProtocolRequired.NotifyContactReport(N8000Protocol.RContactReport report) { }
+        void IN8000ProtocolRequired.NotifyCallinResult(N8000Protocol.CallinState state) { }
+        void IN8000ProtocolRequired.NotifyCallinReport(N8000Protocol.LineNumber stnNumber, ObservableCollection<N8000Protocol.RCallinReport> reports) { }
+        void IN8000ProtocolRequired.N8000ProtocolException(System.Exception e) { received.Add("exception " + e.Message); }
     }
 }
