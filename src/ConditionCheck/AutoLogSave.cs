@@ -303,9 +303,9 @@ namespace MaintenanceSoft.ConditionCheck
 						{
 							DateTime olderDDateTime = (DateTime)oldDate;
 
-							// Older entries fall through and write nothing, and the path stays
-							// empty for the next call.
-							if(DateTime.Compare(logReport.Date, olderDDateTime) >= 0)
+							// Entries no newer than the last saved one fall through and write
+							// nothing, and the path stays empty for the next call.
+							if(DateTime.Compare(logReport.Date, olderDDateTime) > 0)
 							{
 								filePath = dirPath + @"auto_[" + equipment.EquipmentNumber + @"]" + equipment.EquipmentName + @"_" + inspectionDatetime + @"_from" + logReport.Date.ToString("yyyyMMdd") + @"_" + logReport.Date.ToString("HHmmss") + @".log";
 

@@ -370,6 +370,8 @@ namespace MaintenanceSoft.N8000
                 arrivedLogReports.Clear();
                 arrivedCallinReports.Clear();
             }
+            // AutoLogSave then resumes from its latest file instead of saving the log again.
+            OperationLogFilePath = string.Empty;
             isChecking = true;
             Send(N8000Protocol.ReceptibleRequest.LogReq);
             if (systemInfo != null && systemInfo.ResponseMode == 1)

@@ -49,6 +49,24 @@ namespace MaintenanceSoft.Tests
                 Assert.Equal(3, saved.Length);
                 Assert.EndsWith("\tExchange\tConversation start\t1:1\t1:2\t-", saved[1]);
                 Assert.Contains("\tRemote\t", saved[2]);
+
+                // Two events of one second; after Disconnect and Connect the unit sends its
+                // stored log again, and the saved files still hold each event once.
+                UnitFixture.WaitUntil(() => standIn.Clock.Millisecond < 500);
+                standIn.AddEvent(1003, "1:3", "NONE", "NONE", 0);
+                standIn.AddEvent(1003, "1:4", "NONE", "NONE", 0);
+                recorder.WaitFor("NotifyLogReport", 4);
+                unit.ProcessingRequest(N8000Equipment.ReceptibleRequest.Logout);
+                recorder.WaitFor("TCPDisconnected");
+                unit.ProcessingRequest(N8000Equipment.ReceptibleRequest.Login);
+                unit.ProcessingRequest(N8000Equipment.ReceptibleRequest.ConditionCheck);
+                recorder.WaitFor("NotifyLogReport", 8);
+                standIn.AddEvent(1003, "1:5", "NONE", "NONE", 0);
+                recorder.WaitFor("NotifyLogReport", 9);
+
+                IEnumerable<string> savedLines = Directory.GetFiles(folder).OrderBy(file => file, StringComparer.Ordinal)
+                    .SelectMany(File.ReadAllLines).Where(line => !line.StartsWith("/*"));
+                Assert.Equal(new[] { "1:1", "127.0.0.9", "1:3", "1:4", "1:5" }, savedLines.Select(line => line.Split('\t')[3]));
             }
         }
 
