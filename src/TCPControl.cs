@@ -75,12 +75,12 @@ namespace MaintenanceSoft
                     // Complete the connection.
                     client.EndConnect(ar);
 
-                    // Signal that the connection has been made.
-                    Receive(client);
-                    // Connected is set only after the first receive has been posted, and
+                    // Signal that the connection has been made. Connected is set before the
+                    // first receive is posted, so data that arrives at once is not dropped, and
                     // TcpConnected is raised only if both EndConnect and that post succeeded.
                     State = TCPCtrlState.Connected;
-                    if (itsTcpControlRequired != null) { itsTcpControlRequired.TcpConnected(); }
+                    Receive(client);
+                    if (State == TCPCtrlState.Connected && itsTcpControlRequired != null) { itsTcpControlRequired.TcpConnected(); }
 
                 }
                 catch (Exception e)
@@ -132,9 +132,11 @@ namespace MaintenanceSoft
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
-
+                    // A read that fails on the open connection, e.g. reset by the peer, closes
+                    // it; one that ends after its connection was closed is dropped.
+                    if (((StateObject)ar.AsyncState).workSocket == m_socket && State == TCPCtrlState.Connected) { CatchException(e); }
                 }
             }
 
@@ -273,7 +275,7 @@ namespace MaintenanceSoft
                         State = TCPCtrlState.Idle;
                         if (m_socket.Connected)
                         { m_socket.Disconnect(true); }
-                        else { m_socket.Close(); }
+                        m_socket.Close();
 
                         if (itsTcpControlRequired != null) { itsTcpControlRequired.TcpDisconnected(); }
                     }

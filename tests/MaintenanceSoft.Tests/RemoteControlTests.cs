@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using MaintenanceSoft.ConditionCheck;
 using MaintenanceSoft.N8000;
 using MaintenanceSoft.NetworkCom;
@@ -186,6 +188,21 @@ namespace MaintenanceSoft.Tests
 
             recorder.WaitFor("Network.TCPException");
             Assert.Equal(new[] { "TCPException", "Network.TCPException" }, recorder.Made);
+            Assert.Equal(TCPControl.TCPCtrlState.Idle, unit.StateTCP);
+
+            // A unit that resets the connection once it has the login request.
+            TcpListener listener = new TcpListener(IPAddress.Parse("127.0.1.8"), UnitStandIn.Unit.RemoteControlPort);
+            listener.Start();
+            unit.ProcessingRequest(N8000Equipment.ReceptibleRequest.Login);
+            using (Socket socket = listener.AcceptSocket())
+            {
+                socket.Receive(new byte[1460]);
+                socket.LingerState = new LingerOption(true, 0);
+            }
+            listener.Stop();
+
+            recorder.WaitFor("Network.TCPException", 2);
+            Assert.Equal(new[] { "TCPException", "Network.TCPException", "TCPException", "Network.TCPException" }, recorder.Made);
             Assert.Equal(TCPControl.TCPCtrlState.Idle, unit.StateTCP);
         }
     }
