@@ -197,6 +197,12 @@ namespace MaintenanceSoft.NetworkCom
 			{
 				this.CatchException(e);
 			}
+			finally
+			{
+				// Closed also when reading the body or a callback fails, so the connection is
+				// released.
+				webResponse.Close();
+			}
 		}
 
 		private void StartPostProcess(string targetUrl, byte[] sendData, ContentType contentType, string boundary, string authUserName, string authPassword)
@@ -461,9 +467,9 @@ namespace MaintenanceSoft.NetworkCom
 
 		#region 例外オブジェクトキャッチ
 		/// <summary>
-		/// An HTTP error response reports only its status. A WebException without a response, such
-		/// as a timeout or a refused connection, is reported as a general exception. Nothing is
-		/// reported when no callback is registered.
+		/// An HTTP error response reports only its status, and is then closed. A WebException
+		/// without a response, such as a timeout or a refused connection, is reported as a general
+		/// exception. Nothing is reported when no callback is registered.
 		/// </summary>
 		private void CatchWebException(WebException e)
 		{
@@ -478,6 +484,10 @@ namespace MaintenanceSoft.NetworkCom
 				{
 					this.CatchException(e);
 				}
+			}
+			if(e.Response != null)
+			{
+				e.Response.Close();
 			}
 		}
 
