@@ -52,17 +52,24 @@ namespace MaintenanceSoft
                 String readLine;
                 StreamReader streamReader = new StreamReader(LngFileName, Encoding.UTF8);
 
-                while ((readLine = streamReader.ReadLine()) != null)
+                // The file is closed even when a repeated key or a read error aborts the load.
+                try
                 {
-                    if (readLine.StartsWith(";") == true)
+                    while ((readLine = streamReader.ReadLine()) != null)
                     {
-                        //comment
-                        continue;
-                    }
+                        if (readLine.StartsWith(";") == true)
+                        {
+                            //comment
+                            continue;
+                        }
 
-                    ReadLineAnalysis(readLine);
+                        ReadLineAnalysis(readLine);
+                    }
                 }
-                streamReader.Close();
+                finally
+                {
+                    streamReader.Close();
+                }
 
                 // Returns true only when the last section header read was [TEXTS]; a file that
                 // ends inside [INFO] returns false even though its texts were loaded.

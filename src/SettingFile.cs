@@ -28,11 +28,17 @@ namespace MaintenanceSoft
                 if (File.Exists(filePath))
                 {
                     XmlSerializer serializer = new XmlSerializer(typeof(Settings));
-                    // If Deserialize throws, Close is skipped and the stream stays open until it
-                    // is finalized.
-                    FileStream stream = new FileStream(filePath, FileMode.Open);
-                    settings = (Settings)serializer.Deserialize(stream);
-                    stream.Close();
+                    // Opened for reading only, so a read-only file still loads, and closed even
+                    // when Deserialize throws.
+                    FileStream stream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
+                    try
+                    {
+                        settings = (Settings)serializer.Deserialize(stream);
+                    }
+                    finally
+                    {
+                        stream.Close();
+                    }
                 }
 
                 return settings;
@@ -49,10 +55,16 @@ namespace MaintenanceSoft
             {
                 XmlSerializer serializer = new XmlSerializer(typeof(Settings));
                 // FileMode.Create truncates an existing file, so a failure partway through can
-                // leave a partial settings file.
+                // leave a partial settings file; the stream is closed all the same.
                 FileStream stream = new FileStream(filePath, FileMode.Create);
-                serializer.Serialize(stream, settings);
-                stream.Close();
+                try
+                {
+                    serializer.Serialize(stream, settings);
+                }
+                finally
+                {
+                    stream.Close();
+                }
 
                 return true;
             }
