@@ -55,8 +55,8 @@ namespace MaintenanceSoft
                 {
                     switch (key)
                     {
-                        // SoftwareName raises no change notification, so this value appears only
-                        // if InitLanguage runs before the bindings read it.
+                        // SoftwareName raises no change notification; the bindings read it again
+                        // below.
                         case 1:
                             SoftwareName = (String)lngConfig.LngData.LngList.GetByIndex(lngConfig.LngData.LngList.IndexOfKey(key));
                             break;
@@ -73,6 +73,10 @@ namespace MaintenanceSoft
                             break;
                     }
                 }
+
+                // The DataContext is set anew, so the bindings show the translated name.
+                this.DataContext = null;
+                this.DataContext = this;
             }
         }
     }

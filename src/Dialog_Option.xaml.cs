@@ -321,18 +321,18 @@ namespace MaintenanceSoft
         /// </summary>
         private string GetFilePath(string description, string defaultPath)
         {
-            System.Windows.Forms.FolderBrowserDialog folderBrowserDialog = new System.Windows.Forms.FolderBrowserDialog();
+            using (System.Windows.Forms.FolderBrowserDialog folderBrowserDialog = new System.Windows.Forms.FolderBrowserDialog()) {
+                folderBrowserDialog.Description = description;
 
-            folderBrowserDialog.Description = description;
+                if (defaultPath != null) {
+                    folderBrowserDialog.SelectedPath = defaultPath;
+                }
 
-            if (defaultPath != null) {
-                folderBrowserDialog.SelectedPath = defaultPath;
-            }
-
-            System.Windows.Forms.DialogResult result = folderBrowserDialog.ShowDialog();
-            if (result == System.Windows.Forms.DialogResult.OK) {
-                // The returned path always ends in a separator, e.g. C:\Logs becomes C:\Logs\.
-                return folderBrowserDialog.SelectedPath + @"\";
+                System.Windows.Forms.DialogResult result = folderBrowserDialog.ShowDialog();
+                if (result == System.Windows.Forms.DialogResult.OK) {
+                    // The returned path always ends in a separator, e.g. C:\Logs becomes C:\Logs\.
+                    return folderBrowserDialog.SelectedPath + @"\";
+                }
             }
             
             return null;

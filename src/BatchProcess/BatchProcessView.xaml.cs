@@ -485,15 +485,21 @@ namespace MaintenanceSoft.BatchProcess
         {
             try
             {
-                // Any write failure, such as a bad directory or a locked file, is swallowed. The
-                // download then leaves no file and gives no message.
+                // A write failure, such as a bad directory or a locked file, is shown, and the
+                // file is closed even when the write fails.
                 StreamWriter sw = new StreamWriter(filePath);
-                sw.Write(contents);
-                sw.Close();
+                try
+                {
+                    sw.Write(contents);
+                }
+                finally
+                {
+                    sw.Close();
+                }
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                // Do nothing.
+                MessageBox.Show(e.Message, filePath, MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 

@@ -128,6 +128,11 @@ namespace MaintenanceSoft.SystemInfo
         public void DynamicTreeViewSelectedItemChanged(object sender)
         {
             object objSelectItem = ((TreeView)sender).SelectedItem;
+            // A cleared selection, as when the tree is filled anew, leaves the panel as it is.
+            if (objSelectItem == null)
+            {
+                return;
+            }
             // An exact type match is used, so subclasses of either item type are ignored.
             if (objSelectItem.GetType() == typeof(TreeViewItemData))
             {

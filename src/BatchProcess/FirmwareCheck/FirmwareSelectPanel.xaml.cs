@@ -325,36 +325,50 @@ namespace MaintenanceSoft.BatchProcess.FirmwareCheck
 
             // 先頭から16バイトずつ又は終端(\0が発生)まで3つ取得する
             int i = 0;
-            // The stream is closed only after the loop finishes normally. If Read throws, the
-            // Close call further down is never reached.
-            var fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
-            while (i < 3)
+            // A file that cannot be opened or read, e.g. one locked by another process, yields the
+            // blocks read so far, and the caller rejects it; the stream is closed either way.
+            FileStream fs = null;
+            try
             {
-                byte[] buf = new byte[16];
-                int len = 0;
-                len = fs.Read(buf, 0, buf.Length);
-
-                // 16バイト以下の場合は処理を抜ける(ヘッダーのみを想定しているので16バイト取れる前提)
-                if (len != 16)
+                fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
+                while (i < 3)
                 {
-                    break;
-                }
+                    byte[] buf = new byte[16];
+                    int len = 0;
+                    len = fs.Read(buf, 0, buf.Length);
 
-                // ASCIIに変換し、"\0"までの文字列を取得し追加する
-                string data = Encoding.ASCII.GetString(buf);
-                // Only the part before the first NUL is kept, so a 16-byte block holding
-                // "N-8000EX" followed by NUL padding becomes the 8-character string "N-8000EX". A
-                // block with no NUL keeps all 16 characters.
-                int len2 = data.IndexOf("\0");
-                if (len2 != -1)
-                {
-                    data = data.Substring(0, len2);
-                }
-                result.Add(data);
+                    // 16バイト以下の場合は処理を抜ける(ヘッダーのみを想定しているので16バイト取れる前提)
+                    if (len != 16)
+                    {
+                        break;
+                    }
 
-                i++;
+                    // ASCIIに変換し、"\0"までの文字列を取得し追加する
+                    string data = Encoding.ASCII.GetString(buf);
+                    // Only the part before the first NUL is kept, so a 16-byte block holding
+                    // "N-8000EX" followed by NUL padding becomes the 8-character string "N-8000EX". A
+                    // block with no NUL keeps all 16 characters.
+                    int len2 = data.IndexOf("\0");
+                    if (len2 != -1)
+                    {
+                        data = data.Substring(0, len2);
+                    }
+                    result.Add(data);
+
+                    i++;
+                }
             }
-            fs.Close();
+            catch (Exception)
+            {
+                // Fewer than three blocks: the caller shows the file as invalid.
+            }
+            finally
+            {
+                if (fs != null)
+                {
+                    fs.Close();
+                }
+            }
 
             return result;
         }
