@@ -66,7 +66,7 @@ namespace MaintenanceSoft
         public const int TID_InvalidFirmwareTitle = 62021;
         public const int TID_InvalidFirmwareMsg = 62022;
         public const int TID_DifferentFirmwareTitle = 62023;
-        public const int TID_FirmwareDifferrentMsg = 62024;
+        public const int TID_DifferentFirmwareMsg = 62024;
     }
 
     public static class LanguageMultiStrings

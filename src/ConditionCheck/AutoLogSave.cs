@@ -301,11 +301,11 @@ namespace MaintenanceSoft.ConditionCheck
 						object oldDate = GetOperationLogTimeStamp(latestStoredOperationLog);
 						if(oldDate != null)
 						{
-							DateTime olderDDateTime = (DateTime)oldDate;
+							DateTime olderDateTime = (DateTime)oldDate;
 
 							// Entries no newer than the last saved one fall through and write
 							// nothing, and the path stays empty for the next call.
-							if(DateTime.Compare(logReport.Date, olderDDateTime) > 0)
+							if(DateTime.Compare(logReport.Date, olderDateTime) > 0)
 							{
 								filePath = dirPath + @"auto_[" + equipment.EquipmentNumber + @"]" + equipment.EquipmentName + @"_" + inspectionDatetime + @"_from" + logReport.Date.ToString("yyyyMMdd") + @"_" + logReport.Date.ToString("HHmmss") + @".log";
 

@@ -25,7 +25,7 @@ namespace MaintenanceSoft.ConditionCheck
         /// <summary>
         /// Values are shown exactly as passed, with no formatting.
         /// </summary>
-        public void SetInfomation(string equipmentNumber, string equipmentName, string equipmentType, string ipAddress)
+        public void SetInformation(string equipmentNumber, string equipmentName, string equipmentType, string ipAddress)
         {
             tbNumber.Text = equipmentNumber;
             tbName.Text = equipmentName;

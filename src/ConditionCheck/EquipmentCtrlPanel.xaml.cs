@@ -582,7 +582,7 @@ namespace MaintenanceSoft.ConditionCheck
                 this.lstDisconnected.SelectedItems.Remove(equipment);
             }
             dialogBox.InitLanguage(this.lngConfig);
-            dialogBox.SetInfomation(equipment.EquipmentNumber.ToString(),
+            dialogBox.SetInformation(equipment.EquipmentNumber.ToString(),
                 equipment.EquipmentName,
                 equipment.EquipmentType,
                 equipment.IPAddress);
@@ -600,7 +600,7 @@ namespace MaintenanceSoft.ConditionCheck
                 this.lstDisconnected.SelectedItems.Remove(equipment);
             }
             dialogBox.InitLanguage(this.lngConfig);
-            dialogBox.SetInfomation(equipment.EquipmentNumber.ToString(),
+            dialogBox.SetInformation(equipment.EquipmentNumber.ToString(),
                 equipment.EquipmentName,
                 equipment.EquipmentType,
                 equipment.IPAddress);

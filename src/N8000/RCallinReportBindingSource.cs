@@ -21,7 +21,7 @@ namespace MaintenanceSoft.N8000
         public string CallingStationsNumber { get; private set; }
         public string CallingStationsName { get; private set; }
 
-        public N8000Protocol.LineNumber StationLinenNumber { get; private set; }
+        public N8000Protocol.LineNumber StationLineNumber { get; private set; }
 
         private SystemFileReader SystemInfo { get; set; }
 
@@ -30,7 +30,7 @@ namespace MaintenanceSoft.N8000
         /// <summary>
         /// The upper bound for the queue position scanned in SortReports.
         /// </summary>
-        private int maxCallCueSize = 192;
+        private int maxCallQueueSize = 192;
 
         public RCallinReportBindingSource(N8000Protocol.LineNumber stationLineNumber, ObservableCollection<N8000Protocol.RCallinReport> reports, SystemFileReader system)
         {
@@ -44,7 +44,7 @@ namespace MaintenanceSoft.N8000
             CallingStationsLine = string.Empty;
             CallingStationsName = string.Empty;
             CallingStationsNumber = string.Empty;
-            this.StationLinenNumber = stationLineNumber;
+            this.StationLineNumber = stationLineNumber;
             this.SystemInfo = system;
             // Without SystemInfo every display string stays empty.
             if (this.SystemInfo != null)
@@ -229,14 +229,14 @@ namespace MaintenanceSoft.N8000
         }
 
         /// <summary>
-        /// Selection by No from 0 to maxCallCueSize. Only the first report for each No is kept, and
+        /// Selection by No from 0 to maxCallQueueSize. Only the first report for each No is kept, and
         /// reports with a No outside that range are dropped. The loop ends early once every report
         /// has been placed.
         /// </summary>
         private ObservableCollection<N8000Protocol.RCallinReport> SortReports(ObservableCollection<N8000Protocol.RCallinReport> reports)
         {
             ObservableCollection<N8000Protocol.RCallinReport> outputReports = new ObservableCollection<N8000Protocol.RCallinReport>();
-            for (int i = 0; (outputReports.Count != reports.Count) && (i <= this.maxCallCueSize); i++)
+            for (int i = 0; (outputReports.Count != reports.Count) && (i <= this.maxCallQueueSize); i++)
             {
                 foreach (N8000Protocol.RCallinReport report in reports)
                 {

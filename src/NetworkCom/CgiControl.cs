@@ -32,7 +32,7 @@ namespace MaintenanceSoft.NetworkCom
 		/// declares.
 		/// </summary>
 		private string encodingCodepage = "Shift_JIS";
-		private string contentTypeMutipartFormData = "multipart/form-data; ";
+		private string contentTypeMultipartFormData = "multipart/form-data; ";
 		private string contentTypeFormUrlEncoded = "application/x-www-form-urlencoded; ";
 
 		private delegate HttpWebResponse GetResponseAsyncDelegate(WebRequest webRequest);
@@ -46,7 +46,7 @@ namespace MaintenanceSoft.NetworkCom
 			this.itsCheckValue = null;
 
 			// A value of -1 or less leaves the WebRequest default timeout, because
-			// SetAuthentiCationAndTimeout applies only positive values.
+			// SetAuthenticationAndTimeout applies only positive values.
 			Timeout = -1;
 			Port = this.initialPortNumber;
 			ProxyEnable = true;
@@ -143,7 +143,7 @@ namespace MaintenanceSoft.NetworkCom
 				// connection.
 				webRequest.KeepAlive = false;
 
-				webRequest = (HttpWebRequest)this.SetAuthentiCationAndTimeout(webRequest, authUserName, authPassword);
+				webRequest = (HttpWebRequest)this.SetAuthenticationAndTimeout(webRequest, authUserName, authPassword);
 				webRequest = (HttpWebRequest)this.SetProxy(webRequest);
 
 				GetResponseAsyncDelegate del = new GetResponseAsyncDelegate(this.GetWebResponse);
@@ -224,7 +224,7 @@ namespace MaintenanceSoft.NetworkCom
 					webRequest = (HttpWebRequest)WebRequest.Create(completeUrl);
 				}
 
-				webRequest = (HttpWebRequest)this.SetAuthentiCationAndTimeout(webRequest, authUserName, authPassword);
+				webRequest = (HttpWebRequest)this.SetAuthenticationAndTimeout(webRequest, authUserName, authPassword);
 				webRequest = (HttpWebRequest)this.SetProxy(webRequest);
 
 				webRequest.KeepAlive = false;
@@ -332,7 +332,7 @@ namespace MaintenanceSoft.NetworkCom
 		#endregion
 
 		#region 送信処理のWebRequest設定
-		private WebRequest SetAuthentiCationAndTimeout(WebRequest request, string authUserName, string authPassword)
+		private WebRequest SetAuthenticationAndTimeout(WebRequest request, string authUserName, string authPassword)
 		{
 			if(Timeout > 0)
 			{
@@ -368,7 +368,7 @@ namespace MaintenanceSoft.NetworkCom
 				{
 					// The constant already ends in "; ", so the result reads "multipart/form-data;
 					// boundary=…" with two spaces.
-					request.ContentType = this.contentTypeMutipartFormData + " boundary=" + boundary;
+					request.ContentType = this.contentTypeMultipartFormData + " boundary=" + boundary;
 				}
 				break;
 				case ContentType.FormUrlEncoded:
@@ -414,7 +414,7 @@ namespace MaintenanceSoft.NetworkCom
 			try
 			{
 				webRequest = (HttpWebRequest)WebRequest.Create(completeUrl);
-				webRequest = (HttpWebRequest)this.SetAuthentiCationAndTimeout(webRequest, authUserName, authPassword);
+				webRequest = (HttpWebRequest)this.SetAuthenticationAndTimeout(webRequest, authUserName, authPassword);
 				webRequest.PreAuthenticate = true;
 				webRequest = (HttpWebRequest)this.SetProxy(webRequest);
 

@@ -28,7 +28,7 @@ namespace MaintenanceSoft.NetworkCom
         /// PingOptions(ttl, true) sets DontFragment, so a payload too large for the path fails
         /// instead of being split.
         /// </summary>
-        private bool flagmentation = true;
+        private bool dontFragment = true;
 
         public PingControl()
         {
@@ -58,7 +58,7 @@ namespace MaintenanceSoft.NetworkCom
                     mainPing.PingCompleted += PingCompleted;
                 }
 
-                PingOptions options = new PingOptions(ttl, flagmentation);
+                PingOptions options = new PingOptions(ttl, dontFragment);
                 byte[] buffer = Encoding.ASCII.GetBytes(sendData);
 
                 // SendAsync throws InvalidOperationException while a previous send is pending;

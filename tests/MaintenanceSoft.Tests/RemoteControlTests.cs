@@ -92,7 +92,7 @@ namespace MaintenanceSoft.Tests
                 Assert.Equal("Lobby", lobby.StationName);
                 Assert.Equal("P005", lobby.EmergencyCallingStationsLine);
                 Assert.Equal(", 102", lobby.CallingStationsNumber);
-                Assert.Equal(1, lobby.StationLinenNumber.Equipment);
+                Assert.Equal(1, lobby.StationLineNumber.Equipment);
                 Assert.Equal("P007", unit.RCallinReportBindingSources[1].CallingStationsLine);
 
                 standIn.SetCallins("1:1");

@@ -444,7 +444,7 @@ namespace MaintenanceSoft.BatchProcess.FirmwareCheck
                         case MultilingualId.TID_DifferentFirmwareTitle:
                             this.titleDifferentFirmware = (string)lngConfig.LngData.LngList.GetByIndex(lngConfig.LngData.LngList.IndexOfKey(lngKey));
                             break;
-                        case MultilingualId.TID_FirmwareDifferrentMsg:
+                        case MultilingualId.TID_DifferentFirmwareMsg:
                             this.msgDifferentFirmware = (string)lngConfig.LngData.LngList.GetByIndex(lngConfig.LngData.LngList.IndexOfKey(lngKey));
                             break;
                         default:
