@@ -43,17 +43,17 @@ namespace MaintenanceSoft
         {
             if (sender == btnBrowse)
             {
-                Forms.OpenFileDialog sfd = new Forms.OpenFileDialog();
+                Forms.OpenFileDialog ofd = new Forms.OpenFileDialog();
 
-                sfd.Filter = "PI8 files (*.pi8) |*.pi8";
+                ofd.Filter = "PI8 files (*.pi8) |*.pi8";
 
-                Forms.DialogResult result = sfd.ShowDialog();
+                Forms.DialogResult result = ofd.ShowDialog();
                 if (result == Forms.DialogResult.OK)
                 {
                     // A new file needs its own password, so the old entry is cleared before the
                     // path changes.
                     pwdPassword.Password = String.Empty;
-                    FilePath = sfd.FileName;
+                    FilePath = ofd.FileName;
                     OnPropertyChanged("FilePath");
                 }
             }

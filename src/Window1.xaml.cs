@@ -244,7 +244,7 @@ namespace MaintenanceSoft
 
             // N8000機器をリストに読み込む
             {
-                ObservableCollection<N8000Equipment> tmpTempEquipments = new ObservableCollection<N8000Equipment>();
+                ObservableCollection<N8000Equipment> tmpN8000Equipments = new ObservableCollection<N8000Equipment>();
                 foreach (SystemFileReader.Equipment tmpEquipment in tmpSystem.Equipments)
                 {
                     // Null entries in the file's equipment list are skipped and are not added to
@@ -265,7 +265,7 @@ namespace MaintenanceSoft
                         tmpN8000Equipment.InitLanguage(this.lngConfig);
 
                         this.Equipments.Add(tmpN8000Equipment);
-                        tmpTempEquipments.Add(tmpN8000Equipment);
+                        tmpN8000Equipments.Add(tmpN8000Equipment);
 
                         tmpSystem.EquipmentsExceptNull.Add(tmpEquipment);
                     }
@@ -273,12 +273,12 @@ namespace MaintenanceSoft
 
                 // The sorted copy replaces the collection, so EquipmentsExceptNull ends up ordered
                 // by equipment number whatever order the file listed the units in.
-                tmpSystem.EquipmentsExceptNull = new ObservableCollection<SystemFileReader.Equipment>(tmpSystem.EquipmentsExceptNull.OrderBy(Equipment => Equipment.EquipmentNumber));
+                tmpSystem.EquipmentsExceptNull = new ObservableCollection<SystemFileReader.Equipment>(tmpSystem.EquipmentsExceptNull.OrderBy(equipment => equipment.EquipmentNumber));
                 // The three views are filled from this sorted list, while this.Equipments keeps
                 // file order. Code that expects both lists in the same order would break.
-                tmpTempEquipments = new ObservableCollection<N8000Equipment>(tmpTempEquipments.OrderBy(N8000Equipment => N8000Equipment.EquipmentNumber));
+                tmpN8000Equipments = new ObservableCollection<N8000Equipment>(tmpN8000Equipments.OrderBy(equipment => equipment.EquipmentNumber));
 
-                foreach (N8000Equipment tmpN8000Equipment in tmpTempEquipments)
+                foreach (N8000Equipment tmpN8000Equipment in tmpN8000Equipments)
                 {
                     this.systemInfoView.AddItem(tmpN8000Equipment);
                     this.conditionCheckView.AddItem(tmpN8000Equipment);
@@ -322,61 +322,61 @@ namespace MaintenanceSoft
             {
                 //lngにあるデータのconstと一致するものを設定する
                 //keyとして言語のconst,valueに設定する値を入れること
-                foreach (int tmp in this.lngConfig.LngData.LngList.GetKeyList())
+                foreach (int key in this.lngConfig.LngData.LngList.GetKeyList())
                 {
-                    switch (tmp)
+                    switch (key)
                     {
                         case (int)ProgramFilesX86.Common.Lng.ConditionCheck.titleConditionCheck:
                             // IndexOfKey is given a key taken from the key list itself, so the
                             // lookup always finds an entry. The cast to string is only needed
                             // where the value is stored in a string field.
-                            this.Title = (string)this.lngConfig.LngData.LngList.GetByIndex(this.lngConfig.LngData.LngList.IndexOfKey(tmp));
+                            this.Title = (string)this.lngConfig.LngData.LngList.GetByIndex(this.lngConfig.LngData.LngList.IndexOfKey(key));
                             break;
                         //Menu
                         case (int)ProgramFilesX86.Common.Lng.Common.menuFile:
-                            this.menuFile.Header = this.lngConfig.LngData.LngList.GetByIndex(this.lngConfig.LngData.LngList.IndexOfKey(tmp));
+                            this.menuFile.Header = this.lngConfig.LngData.LngList.GetByIndex(this.lngConfig.LngData.LngList.IndexOfKey(key));
                             break;
                         case (int)ProgramFilesX86.Common.Lng.Common.menuOpen:
-                            this.menuOpen.Header = this.lngConfig.LngData.LngList.GetByIndex(this.lngConfig.LngData.LngList.IndexOfKey(tmp));
+                            this.menuOpen.Header = this.lngConfig.LngData.LngList.GetByIndex(this.lngConfig.LngData.LngList.IndexOfKey(key));
                             break;
                         case (int)ProgramFilesX86.Common.Lng.Common.menuExit:
-                            this.menuExit.Header = this.lngConfig.LngData.LngList.GetByIndex(this.lngConfig.LngData.LngList.IndexOfKey(tmp));
+                            this.menuExit.Header = this.lngConfig.LngData.LngList.GetByIndex(this.lngConfig.LngData.LngList.IndexOfKey(key));
                             break;
 
                         case (int)ProgramFilesX86.Common.Lng.Common.menuTools:
-                            this.menuTools.Header = this.lngConfig.LngData.LngList.GetByIndex(this.lngConfig.LngData.LngList.IndexOfKey(tmp));
+                            this.menuTools.Header = this.lngConfig.LngData.LngList.GetByIndex(this.lngConfig.LngData.LngList.IndexOfKey(key));
                             break;
                         case (int)ProgramFilesX86.Common.Lng.Common.menuLogAnalysis:
-                            this.menuLogAnalysis.Header = this.lngConfig.LngData.LngList.GetByIndex(this.lngConfig.LngData.LngList.IndexOfKey(tmp));
+                            this.menuLogAnalysis.Header = this.lngConfig.LngData.LngList.GetByIndex(this.lngConfig.LngData.LngList.IndexOfKey(key));
                             break;
                         case (int)ProgramFilesX86.Common.Lng.Common.menuOption:
-                            this.menuOption.Header = this.lngConfig.LngData.LngList.GetByIndex(this.lngConfig.LngData.LngList.IndexOfKey(tmp));
+                            this.menuOption.Header = this.lngConfig.LngData.LngList.GetByIndex(this.lngConfig.LngData.LngList.IndexOfKey(key));
                             break;
 
                         case (int)ProgramFilesX86.Common.Lng.Common.menuHelp:
-                            this.menuHelp.Header = this.lngConfig.LngData.LngList.GetByIndex(this.lngConfig.LngData.LngList.IndexOfKey(tmp));
+                            this.menuHelp.Header = this.lngConfig.LngData.LngList.GetByIndex(this.lngConfig.LngData.LngList.IndexOfKey(key));
                             break;
                         case (int)ProgramFilesX86.Common.Lng.Common.menuAbout:
-                            this.menuAbout.Header = this.lngConfig.LngData.LngList.GetByIndex(this.lngConfig.LngData.LngList.IndexOfKey(tmp));
+                            this.menuAbout.Header = this.lngConfig.LngData.LngList.GetByIndex(this.lngConfig.LngData.LngList.IndexOfKey(key));
                             break;
 
                         //tab
                         case (int)ProgramFilesX86.Common.Lng.Tab.systemInfoTab:
-                            this.tabSystem.Header = this.lngConfig.LngData.LngList.GetByIndex(this.lngConfig.LngData.LngList.IndexOfKey(tmp));
+                            this.tabSystem.Header = this.lngConfig.LngData.LngList.GetByIndex(this.lngConfig.LngData.LngList.IndexOfKey(key));
                             break;
                         case (int)ProgramFilesX86.Common.Lng.Tab.conditionCheckTab:
-                            this.tabRealtime.Header = this.lngConfig.LngData.LngList.GetByIndex(this.lngConfig.LngData.LngList.IndexOfKey(tmp));
+                            this.tabRealtime.Header = this.lngConfig.LngData.LngList.GetByIndex(this.lngConfig.LngData.LngList.IndexOfKey(key));
                             break;
                         case (int)ProgramFilesX86.Common.Lng.Tab.batchProcessTab:
-                            this.tabBatch.Header = this.lngConfig.LngData.LngList.GetByIndex(this.lngConfig.LngData.LngList.IndexOfKey(tmp));
+                            this.tabBatch.Header = this.lngConfig.LngData.LngList.GetByIndex(this.lngConfig.LngData.LngList.IndexOfKey(key));
                             break;
 
                         //MsgBox
                         case (int)ProgramFilesX86.Common.Lng.N8000Equipment.titleQuitMonitor:
-                            this.titleQuitMonitor = (string)this.lngConfig.LngData.LngList.GetByIndex(this.lngConfig.LngData.LngList.IndexOfKey(tmp));
+                            this.titleQuitMonitor = (string)this.lngConfig.LngData.LngList.GetByIndex(this.lngConfig.LngData.LngList.IndexOfKey(key));
                             break;
                         case (int)ProgramFilesX86.Common.Lng.N8000Equipment.msgQuitMonitor:
-                            this.msgQuitMonitor = (string)this.lngConfig.LngData.LngList.GetByIndex(this.lngConfig.LngData.LngList.IndexOfKey(tmp));
+                            this.msgQuitMonitor = (string)this.lngConfig.LngData.LngList.GetByIndex(this.lngConfig.LngData.LngList.IndexOfKey(key));
                             break;
                     }
                 }

@@ -39,7 +39,7 @@ namespace MaintenanceSoft.BatchProcess
 
             // Sorts by EquipmentNumber, counting up from 1 and taking the first match for each
             // number, e.g. numbers {3,1} show as 1 then 3.
-            int ucNo = 1;
+            int equipmentNumber = 1;
 
             // This loop ends only once every item has been matched; an EquipmentNumber below 1 or
             // two equal numbers means it never ends.
@@ -47,13 +47,13 @@ namespace MaintenanceSoft.BatchProcess
             {
                 foreach (var equipment in equipments)
                 {
-                    if (equipment.EquipmentNumber == ucNo)
+                    if (equipment.EquipmentNumber == equipmentNumber)
                     {
                         FailedEquipments.Add(equipment);
                         break;
                     }
                 }
-                ucNo++;
+                equipmentNumber++;
             }
 
             // Binding is set after the list is filled, so the ListView sees the final order.

@@ -42,13 +42,13 @@ namespace MaintenanceSoft.ConditionCheck
 		{
 			string latestFileName = string.Empty;
 
-			string[] file = System.IO.Directory.GetFiles(folderPath);
+			string[] files = System.IO.Directory.GetFiles(folderPath);
 
-			foreach(string i in file)
+			foreach(string filePath in files)
 			{
-				if(i.StartsWith(folderPath + searchKey) && i.EndsWith("." + extension))
+				if(filePath.StartsWith(folderPath + searchKey) && filePath.EndsWith("." + extension))
 				{
-					latestFileName = i;
+					latestFileName = filePath;
 				}
 			}
 

@@ -72,7 +72,7 @@ namespace MaintenanceSoft.ConditionCheck
         /// </summary>
         public void SetConnectedEquipments(ObservableCollection<N8000Equipment> equipments)
         {
-            N8000Equipment selectedNext = (N8000Equipment)this.lstEquipments.SelectedItem;
+            N8000Equipment selectedEquipment = (N8000Equipment)this.lstEquipments.SelectedItem;
 
             ObservableCollection<N8000Equipment> connectAdd = new ObservableCollection<N8000Equipment>();
             ObservableCollection<N8000Equipment> connectDel = new ObservableCollection<N8000Equipment>();
@@ -107,7 +107,7 @@ namespace MaintenanceSoft.ConditionCheck
 
             // Only when the previously selected equipment has disconnected are the panels reset to
             // show no equipment.
-            if ((selectedNext != null) && (connectDel.Contains(selectedNext)))
+            if ((selectedEquipment != null) && (connectDel.Contains(selectedEquipment)))
             {
                 foreach (IEquipmentCondition condition in itsEquipmentCondition)
                 {

@@ -555,9 +555,9 @@ namespace MaintenanceSoft.ConditionCheck
 
             // Every registered controller receives the same connected collection instance after
             // each change.
-            foreach (IEquipmentCtrl itsEquipmentCtrl in this.itsEquipmentCtrl)
+            foreach (IEquipmentCtrl equipmentCtrl in this.itsEquipmentCtrl)
             {
-                itsEquipmentCtrl.SetConnectedEquipments(this.ConnectedEquipments);
+                equipmentCtrl.SetConnectedEquipments(this.ConnectedEquipments);
             }
 
             // A unit that dropped out of the connected list may have been the selection, so

@@ -146,39 +146,37 @@ namespace MaintenanceSoft.ConditionCheck
         /// </summary>
         public void InitLanguage(LanguageConfig lngConfig)
         {
-            LanguageConfig _lngConfig = lngConfig;
-
             // A null config leaves every header as it is.
-            if (_lngConfig != null)
+            if (lngConfig != null)
             {
                 // Only keys present in the language list are visited; a header whose key is absent
                 // keeps its XAML text or the value from an earlier call.
-                foreach (int _key in _lngConfig.LngData.LngList.GetKeyList())
+                foreach (int key in lngConfig.LngData.LngList.GetKeyList())
                 {
-                    switch (_key)
+                    switch (key)
                     {
                         case 25000:     // "操作履歴:"
                             // The text is found by key index because the list is read by position;
                             // keys 25000 to 25006 map one to one onto the headers.
-                            this.expOperationLog.Header = _lngConfig.LngData.LngList.GetByIndex(_lngConfig.LngData.LngList.IndexOfKey(_key));
+                            this.expOperationLog.Header = lngConfig.LngData.LngList.GetByIndex(lngConfig.LngData.LngList.IndexOfKey(key));
                             break;
                         case 25001:     // "時間"
-                            this.hdrTime.Header = _lngConfig.LngData.LngList.GetByIndex(_lngConfig.LngData.LngList.IndexOfKey(_key));
+                            this.hdrTime.Header = lngConfig.LngData.LngList.GetByIndex(lngConfig.LngData.LngList.IndexOfKey(key));
                             break;
                         case 25002:     // "大別"
-                            this.hdrCategory.Header = _lngConfig.LngData.LngList.GetByIndex(_lngConfig.LngData.LngList.IndexOfKey(_key));
+                            this.hdrCategory.Header = lngConfig.LngData.LngList.GetByIndex(lngConfig.LngData.LngList.IndexOfKey(key));
                             break;
                         case 25003:     // "操作内容"
-                            this.hdrContents.Header = _lngConfig.LngData.LngList.GetByIndex(_lngConfig.LngData.LngList.IndexOfKey(_key));
+                            this.hdrContents.Header = lngConfig.LngData.LngList.GetByIndex(lngConfig.LngData.LngList.IndexOfKey(key));
                             break;
                         case 25004:     // "系統１"
-                            this.hdrLine1.Header = _lngConfig.LngData.LngList.GetByIndex(_lngConfig.LngData.LngList.IndexOfKey(_key));
+                            this.hdrLine1.Header = lngConfig.LngData.LngList.GetByIndex(lngConfig.LngData.LngList.IndexOfKey(key));
                             break;
                         case 25005:     // "系統２"
-                            this.hdrLine2.Header = _lngConfig.LngData.LngList.GetByIndex(_lngConfig.LngData.LngList.IndexOfKey(_key));
+                            this.hdrLine2.Header = lngConfig.LngData.LngList.GetByIndex(lngConfig.LngData.LngList.IndexOfKey(key));
                             break;
                         case 25006:     // "系統３"
-                            this.hdrLine3.Header = _lngConfig.LngData.LngList.GetByIndex(_lngConfig.LngData.LngList.IndexOfKey(_key));
+                            this.hdrLine3.Header = lngConfig.LngData.LngList.GetByIndex(lngConfig.LngData.LngList.IndexOfKey(key));
                             break;
                         default:
                             break;

@@ -18,7 +18,7 @@ namespace MaintenanceSoft.SystemInfo
     {
         public SystemFileReader.Equipment equipment;
         public SystemFileReader.Station station;
-        private ObservableCollection<IEquipmentInfoRequired> itsEquipmentInfoProvided;
+        private ObservableCollection<IEquipmentInfoRequired> itsEquipmentInfoRequired;
         /// <summary>
         /// Holds addresses with a ping still pending, so repeated Browse clicks start only one ping
         /// per device, and only pings started here open a browser.
@@ -38,7 +38,7 @@ namespace MaintenanceSoft.SystemInfo
         {
             InitializeComponent();
 
-            itsEquipmentInfoProvided = null;
+            itsEquipmentInfoRequired = null;
             InitialSettings();
         }
 
@@ -48,7 +48,7 @@ namespace MaintenanceSoft.SystemInfo
             {
                 // Only the first provider that claims the address is used; the loop stops there
                 // whether or not a ping was started.
-                foreach (IEquipmentInfoRequired item in itsEquipmentInfoProvided)
+                foreach (IEquipmentInfoRequired item in itsEquipmentInfoRequired)
                 {
                     if (item.CheckMyIPAddress(this.equipment.IPAddress))
                     {
@@ -100,7 +100,7 @@ namespace MaintenanceSoft.SystemInfo
 
             pingSentIPAddressList = new ObservableCollection<string>();
             
-            itsEquipmentInfoProvided = new ObservableCollection<IEquipmentInfoRequired>();
+            itsEquipmentInfoRequired = new ObservableCollection<IEquipmentInfoRequired>();
 
             this.StationInfoVisibility = Visibility.Hidden;
             this.DataContext = this;
@@ -112,7 +112,7 @@ namespace MaintenanceSoft.SystemInfo
             // The item receives this panel first so it can report ping results back through
             // NotifyPingResult.
             item.SetProvidedInterface(this);
-            this.itsEquipmentInfoProvided.Add(item);
+            this.itsEquipmentInfoRequired.Add(item);
         }
 
         private void OpenBrowser(string ipAddress)

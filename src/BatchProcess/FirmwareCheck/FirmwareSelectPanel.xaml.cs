@@ -348,10 +348,10 @@ namespace MaintenanceSoft.BatchProcess.FirmwareCheck
                     // Only the part before the first NUL is kept, so a 16-byte block holding
                     // "N-8000EX" followed by NUL padding becomes the 8-character string "N-8000EX". A
                     // block with no NUL keeps all 16 characters.
-                    int len2 = data.IndexOf("\0");
-                    if (len2 != -1)
+                    int nulIndex = data.IndexOf("\0");
+                    if (nulIndex != -1)
                     {
-                        data = data.Substring(0, len2);
+                        data = data.Substring(0, nulIndex);
                     }
                     result.Add(data);
 
@@ -393,9 +393,8 @@ namespace MaintenanceSoft.BatchProcess.FirmwareCheck
         {
             if (lngConfig != null)
             {
-                foreach (int index in lngConfig.LngData.LngList.GetKeyList())
+                foreach (int lngKey in lngConfig.LngData.LngList.GetKeyList())
                 {
-                    int lngKey = (int)index;
                     switch (lngKey)
                     {
                         case MultilingualId.TID_Version:

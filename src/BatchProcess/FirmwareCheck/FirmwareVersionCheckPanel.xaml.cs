@@ -59,16 +59,16 @@ namespace MaintenanceSoft.BatchProcess.FirmwareCheck
 			if(lngConfig != null)
 			{
 				//このコントロールのIDのみ抜き出して変更
-				foreach(int i in lngConfig.LngData.LngList.GetKeyList())
+				foreach(int key in lngConfig.LngData.LngList.GetKeyList())
 				{
-					switch(i)
+					switch(key)
 					{
 						// Only these language IDs belong to this panel. Other IDs are ignored.
 						case 34000:
-							this.tbFirmwareVersionCheck.Text = (string)lngConfig.LngData.LngList.GetByIndex(lngConfig.LngData.LngList.IndexOfKey(i));
+							this.tbFirmwareVersionCheck.Text = (string)lngConfig.LngData.LngList.GetByIndex(lngConfig.LngData.LngList.IndexOfKey(key));
 							break;
 						case 34101:
-							this.btnStart.Content = lngConfig.LngData.LngList.GetByIndex(lngConfig.LngData.LngList.IndexOfKey(i));
+							this.btnStart.Content = lngConfig.LngData.LngList.GetByIndex(lngConfig.LngData.LngList.IndexOfKey(key));
 							break;
 					}
 				}

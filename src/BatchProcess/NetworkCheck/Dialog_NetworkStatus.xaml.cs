@@ -50,8 +50,8 @@ namespace MaintenanceSoft.BatchProcess.NetworkCheck
             {
                 // With SelectionMode Single this is the one unit that logs in and runs the check;
                 // nothing happens if no row is selected.
-                NetworkStatusBindingSource settingItem = (NetworkStatusBindingSource)lstEquipments.SelectedItem;
-                if (settingItem != null)
+                NetworkStatusBindingSource selectedItem = (NetworkStatusBindingSource)lstEquipments.SelectedItem;
+                if (selectedItem != null)
                 {
                     // Every other unit is marked Checking first, and the selected unit is started
                     // last, so all rows are already Checking before its login and network check
@@ -61,12 +61,12 @@ namespace MaintenanceSoft.BatchProcess.NetworkCheck
                         // Start stays disabled until PropertyUpdate re-enables it after results or
                         // a TCP exception arrive.
                         btnStart.IsEnabled = false;
-                        if (networkStatusBindingSource != settingItem)
+                        if (networkStatusBindingSource != selectedItem)
                         {
-                            networkStatusBindingSource.CheckStart(settingItem);
+                            networkStatusBindingSource.CheckStart(selectedItem);
                         }
                     }
-                    settingItem.CheckStart(settingItem);
+                    selectedItem.CheckStart(selectedItem);
                 }
             }
             else if (sender == this.btnEnd)

@@ -69,15 +69,15 @@ namespace MaintenanceSoft.BatchProcess.NetworkCheck
             {
                 // Keys other than 31002 and 31102 are ignored, and controls whose keys are missing
                 // keep the texts set in XAML.
-                foreach (int i in lngConfig.LngData.LngList.GetKeyList())
+                foreach (int key in lngConfig.LngData.LngList.GetKeyList())
                 {
-                    switch (i)
+                    switch (key)
                     {
                         case 31002:
-                            this.tbNetworkStatus.Text = (string)lngConfig.LngData.LngList.GetByIndex(lngConfig.LngData.LngList.IndexOfKey(i));
+                            this.tbNetworkStatus.Text = (string)lngConfig.LngData.LngList.GetByIndex(lngConfig.LngData.LngList.IndexOfKey(key));
                             break;
                         case 31102:
-                            this.btnStart.Content = lngConfig.LngData.LngList.GetByIndex(lngConfig.LngData.LngList.IndexOfKey(i));
+                            this.btnStart.Content = lngConfig.LngData.LngList.GetByIndex(lngConfig.LngData.LngList.IndexOfKey(key));
                             break;
                     }
                 }
