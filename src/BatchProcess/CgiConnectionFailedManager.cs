@@ -51,9 +51,7 @@ namespace MaintenanceSoft.BatchProcess
             if (items.Contains(equipment) == false)
             {
                 items.Add(equipment);
-                bool flag = false;
-                flag = false;
-                recvFlag.Add(flag);
+                recvFlag.Add(false);
             }
         }
 

@@ -562,7 +562,7 @@ namespace MaintenanceSoft.ConditionCheck
 
             // A unit that dropped out of the connected list may have been the selection, so
             // Disconnect is disabled when nothing is left selected there.
-            if (true == (null == lstConnected.SelectedItem))
+            if (null == lstConnected.SelectedItem)
             {
                 btnDisconnect.IsEnabled = false;
             }

@@ -413,18 +413,18 @@ namespace MaintenanceSoft.NetworkCom
 		{
 			try
 			{
-				webRequest = (HttpWebRequest)WebRequest.Create(completeUrl);
-				webRequest = (HttpWebRequest)this.SetAuthenticationAndTimeout(webRequest, authUserName, authPassword);
+				webRequest = WebRequest.Create(completeUrl);
+				webRequest = this.SetAuthenticationAndTimeout(webRequest, authUserName, authPassword);
 				webRequest.PreAuthenticate = true;
-				webRequest = (HttpWebRequest)this.SetProxy(webRequest);
+				webRequest = this.SetProxy(webRequest);
 
 				((HttpWebRequest)webRequest).KeepAlive = false;
 
 				webRequest.Method = "POST";
-				webRequest = (HttpWebRequest)this.SetContentType(webRequest, contentType, boundary);
+				webRequest = this.SetContentType(webRequest, contentType, boundary);
 				webRequest.ContentLength = sendData.Length;
 
-				webRequest = (HttpWebRequest)this.WriteSendData(webRequest, sendData);
+				webRequest = this.WriteSendData(webRequest, sendData);
 
 				return webRequest;
 			}
@@ -543,12 +543,12 @@ namespace MaintenanceSoft.NetworkCom
 		#region Get
 		public void Get(string targetUrl)
 		{
-			this.Get(targetUrl, (string)null, (string)null);
+			this.Get(targetUrl, null, null);
 		}
 
 		public void Get(string targetUrl, int timeout)
 		{
-			this.Get(targetUrl, (string)null, (string)null, timeout);
+			this.Get(targetUrl, null, null, timeout);
 		}
 
 		public void Get(string targetUrl, string authUserName, string authPassword)
@@ -568,12 +568,12 @@ namespace MaintenanceSoft.NetworkCom
 		#region Post
 		public void Post(string targetUrl, byte[] sendData, ContentType contentType, string boundary)
 		{
-			this.Post(targetUrl, sendData, contentType, boundary, (string)null, (string)null);
+			this.Post(targetUrl, sendData, contentType, boundary, null, null);
 		}
 
 		public void Post(string targetUrl, byte[] sendData, ContentType contentType, string boundary, int timeout)
 		{
-			this.Post(targetUrl, sendData, contentType, boundary, (string)null, (string)null, timeout);
+			this.Post(targetUrl, sendData, contentType, boundary, null, null, timeout);
 		}
 
 		public void Post(string targetUrl, byte[] sendData, ContentType contentType, string boundary, string authUserName, string authPassword)

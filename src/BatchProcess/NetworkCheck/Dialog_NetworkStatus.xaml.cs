@@ -38,8 +38,7 @@ namespace MaintenanceSoft.BatchProcess.NetworkCheck
             networkStatusBindingSources = new ObservableCollection<NetworkStatusBindingSource>();
             foreach (N8000Equipment equipment in equipments)
             {
-                NetworkStatusBindingSource dictionary = new NetworkStatusBindingSource(equipment);
-                networkStatusBindingSources.Add(dictionary);
+                networkStatusBindingSources.Add(new NetworkStatusBindingSource(equipment));
             }
             DataContext = networkStatusBindingSources;
         }
