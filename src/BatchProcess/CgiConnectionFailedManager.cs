@@ -92,8 +92,7 @@ namespace MaintenanceSoft.BatchProcess
                         recvFlag[index] = true;
                     }
 
-                    // While EnableCheck is false, for example while units are still being
-                    // registered, results are recorded and no completion check is made.
+                    // While EnableCheck is false no completion check is made.
                     if (EnableCheck == true)
                     {
                         foreach (bool item in recvFlag)
@@ -122,9 +121,9 @@ namespace MaintenanceSoft.BatchProcess
                         }
                     }
 
-                    // Every result from a registered unit resets all tracking, whether or not the
-                    // batch is complete. A later result from another unit of the same batch is
-                    // then ignored, because that unit is no longer in items.
+                    // Reached once the batch is complete, or for any result while EnableCheck is
+                    // false: all tracking is reset, and a later result from a unit of that batch
+                    // is then ignored, because that unit is no longer in items.
                     items.Clear();
                     recvFlag.Clear();
                     FailedEquipments.Clear();
