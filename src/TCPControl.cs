@@ -115,11 +115,10 @@ namespace MaintenanceSoft
                             for (int i = 0; i < recNum; i++) { recData[i] = state.buffer[i]; }
 
                             // The data is passed on before the next read is posted, so the
-                            // handler gets the reads in order and never two at once. The length
-                            // 1460 must not exceed state.buffer's size, or BeginReceive throws.
+                            // handler gets the reads in order and never two at once.
                             if (itsTcpControlRequired != null) { itsTcpControlRequired.TcpReceive(recData); }
 
-                            client.BeginReceive(state.buffer, 0, 1460, 0,
+                            client.BeginReceive(state.buffer, 0, StateObject.BufferSize, 0,
                                 new AsyncCallback(ReceiveCallback), state);
                         }
                         else
@@ -153,7 +152,7 @@ namespace MaintenanceSoft
                     state.workSocket = client;
 
                     // Begin receiving the data from the remote device.
-                    client.BeginReceive(state.buffer, 0, 1460, 0,
+                    client.BeginReceive(state.buffer, 0, StateObject.BufferSize, 0,
                         new AsyncCallback(ReceiveCallback), state);
                 }
                 catch (Exception e)

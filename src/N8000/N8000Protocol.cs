@@ -978,7 +978,7 @@ namespace MaintenanceSoft.N8000
             string category = string.Empty;
             // One entry is created for every code from 1000 to 5000 inclusive, 4001 in all. Codes
             // with no text below keep empty contents, so GetEventInfo still finds them.
-            for (int code = 1000; code < 5001; code ++)
+            for (int code = (int)LOG.C1000EVE; code <= (int)LOG.C5000WEB; code ++)
             {
                 // The category changes only at the first code of each block and carries forward to
                 // every code after it. Codes 1000-1999 are Exchange, 2000-3999 System, 4000-4999
@@ -2284,15 +2284,15 @@ namespace MaintenanceSoft.N8000
             // name.
             foreach (EventCode ev in eventCodeList)
             {
-                if (ev.No < 2000)
+                if (ev.No < (int)LOG.C2000SYS)
                 {
                     ev.SetCategory(categoryExchange);
                 }
-                else if (ev.No < 4000)
+                else if (ev.No < (int)LOG.C4000REM)
                 {
                     ev.SetCategory(categorySystem);
                 }
-                else if (ev.No < 5000)
+                else if (ev.No < (int)LOG.C5000WEB)
                 {
                     ev.SetCategory(categoryRemote);
                 }
