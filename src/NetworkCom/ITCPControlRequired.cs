@@ -9,11 +9,11 @@ namespace MaintenanceSoft.NetworkCom
 
         void TcpConnected();
 
+        void TcpDisconnected();
+
         /// <summary>
         /// Received data comes as raw bytes, leaving decoding to the receiver.
         /// </summary>
-        void TcpDisconnected();
-
         void TcpReceive(byte[] recvMessage);
 
         void TcpException(Exception e);
